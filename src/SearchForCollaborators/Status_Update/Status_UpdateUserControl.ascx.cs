@@ -1,0 +1,100 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Data.Linq;
+
+
+namespace SearchForCollaborators.Status_Update
+{
+    public partial class Status_UpdateUserControl : System.Web.UI.UserControl
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                string strReqFrom = Request.QueryString["from"].ToString();
+                lblFrom.Text = strReqFrom;
+            }
+            catch
+            {
+ 
+            }
+        }
+
+        protected void UpdateResponse(int requestID, string Status)
+        {
+                    
+          using (DataContext db = new DataContext(ConfigurationManager.ConnectionStrings["AspNetSqlMembershipProvider"].ConnectionString))            
+            {
+                var res = from result in db.GetTable<RequestStatus>()
+                        where result.RequestID == requestID
+                          select result;
+
+                foreach (RequestStatus rs in res)
+                {
+                    rs.Status = Status;                   
+                }
+                db.SubmitChanges();
+            }
+        }
+
+        protected void lnkJoin_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                string Status = Request.QueryString["status"].ToString();
+                string strrequestID = Request.QueryString["requestID"].ToString();
+                if (Request.QueryString["status"] != null && Request.QueryString["requestID"] != null)
+                {
+                    string script = "";
+                    if (Status == "Accepted")
+                    {
+                        script = "<script language='javascript'>";
+                        script += "alert('Thanks for joining.');";
+                        script += "window.location.replace('/_forms/default.aspx');";
+                        script += "</script>";
+                        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
+                        UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Request.QueryString["status"].ToString());
+                    }
+                }
+            }
+            catch
+            {
+
+            }
+        }
+
+        protected void lnkReject_Click(object sender, EventArgs e)
+        {
+            try
+            {
+
+                string Status = "Rejected";
+                string strrequestID = Request.QueryString["requestID"].ToString();
+                if (Request.QueryString["status"] != null && Request.QueryString["requestID"] != null)
+                {
+                    string script = "";
+
+                    script = "<script language='javascript'>";
+                    script += "alert('Thanks for your time.');";
+                    script += "window.location.replace('/_forms/default.aspx');";
+                    script += "</script>";
+                    this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
+
+                    UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Status);
+
+                }
+            }
+            catch
+            {
+
+            }
+        }
+    }
+}
