@@ -101,7 +101,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
         protected void gvMatchedProfileUsers_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {
             gvMatchedProfileUsers.PageIndex = e.NewPageIndex;
-            gvMatchedProfileUsers.DataBind();
+            ShowAllGrid();
         }
 
         protected void gvMatchedProfileUsers_SelectedIndexChanged(object sender, EventArgs e)
@@ -169,7 +169,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
         protected void gvShowRequestStatus_PageIndexChanging(object sender, GridViewPageEventArgs e)
         {
             gvShowRequestStatus.PageIndex = e.NewPageIndex;
-            gvShowRequestStatus.DataBind();
+            ShowRequestStatus(CurrentUserId);
         }
 
         protected void gvShowRequestStatus_CheckedChanged(object sender, EventArgs e)
