@@ -171,7 +171,7 @@ namespace SqlServerStandIn
             // TM_BEGIN_XACT 5, TM_COMMIT_XACT 7, TM_ROLLBACK_XACT 8: ENVCHANGE begin 8, commit 9, rollback 10
             if (requestType == 5 || requestType == 7 || requestType == 8)
             {
-                new SqliteCommand(requestType == 5 ? "BEGIN" : requestType == 7 ? "COMMIT" : "ROLLBACK", _db).ExecuteNonQuery();
+                new SqliteCommand(requestType == 5 ? "BEGIN IMMEDIATE" : requestType == 7 ? "COMMIT" : "ROLLBACK", _db).ExecuteNonQuery();
                 if (requestType == 5)
                     _transaction++;
                 response.Token(0xE3, token =>
