@@ -9,10 +9,8 @@ using Microsoft.SharePoint;
 
 namespace Microsoft.Office.Server.Search.Query
 {
-    [Flags]
     public enum ResultType
     {
-        None = 0,
         RelevantResults = 1
     }
 
