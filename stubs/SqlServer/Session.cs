@@ -70,7 +70,7 @@ namespace SqlServerStandIn
                         Send(response.ToArray());
                     }
                 }
-                catch (Exception e) when (e is IOException || e is EndOfStreamException)
+                catch (IOException)
                 {
                 }
             }
