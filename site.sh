@@ -41,9 +41,11 @@ for port in $SQL_PORT $SMTP_PORT $FASTCGI_PORT $WEB_PORT; do
 done
 export SITE_URL=http://127.0.0.1:$WEB_PORT/my SITE_DIR=$root/site MAIL_LOG=$run/mail.log
 if [ "${1:-}" = test ]; then
-    dotnet test tests/SearchForCollaborators.Tests -nologo --filter "Category!=MailSinkStopped"
+    dotnet test tests/SearchForCollaborators.Tests -nologo --filter "Category!=MailSinkStopped&Category!=DatabaseStopped"
     kill %2 && wait %2 || true
     dotnet test tests/SearchForCollaborators.Tests -nologo --no-build --filter "Category=MailSinkStopped"
+    kill %1 && wait %1 || true
+    dotnet test tests/SearchForCollaborators.Tests -nologo --no-build --filter "Category=DatabaseStopped"
 else
     echo "Mails sent go to $MAIL_LOG"
     echo "Users With Matching Expertise: $SITE_URL/_layouts/SearchForCollaborators/Users_With_Matching_Expertise.aspx"

@@ -166,6 +166,8 @@ namespace SearchForCollaborators.Tests
             browser.PostBack(browser.Link("Join"), "");
             Assert.Contains("alert('Thanks for joining.');window.location.replace('/_forms/default.aspx');", browser.Html);
             Assert.Contains("Accepted", RequestRow(new Browser().Open(MatchingExpertiseUrl).Html, long.Parse(link.Substring(link.LastIndexOf('=') + 1))));
+
+            Assert.Contains("lblFrom\">Alice Wong (R&amp;D)</span>", new Browser().Open(link.Replace("from=Alice Wong", "from=Alice Wong (R%26D)")).Html);
         }
 
         [Fact]
@@ -176,6 +178,15 @@ namespace SearchForCollaborators.Tests
             browser.PostBack(browser.Link("Reject"), "");
             Assert.Contains("alert('Thanks for your time.');", browser.Html);
             Assert.Contains("Rejected", RequestRow(new Browser().Open(MatchingExpertiseUrl).Html, long.Parse(link.Substring(link.LastIndexOf('=') + 1))));
+        }
+
+        [Fact]
+        [Trait("Category", "DatabaseStopped")]
+        public void WithTheDatabaseStoppedJoinAndRejectThankNoOne()
+        {
+            Browser browser = new Browser().Open(SiteUrl + "/_layouts/StatusUpdate/Status Update.aspx?from=Alice Wong&status=Accepted&requestID=1");
+            Assert.DoesNotContain("alert(", browser.PostBack(browser.Link("Join"), "").Html);
+            Assert.DoesNotContain("alert(", browser.PostBack(browser.Link("Reject"), "").Html);
         }
 
         [Fact]

@@ -19,7 +19,7 @@ namespace SearchForCollaborators.Status_Update
             try
             {
                 string strReqFrom = Request.QueryString["from"].ToString();
-                lblFrom.Text = strReqFrom;
+                lblFrom.Text = HttpUtility.HtmlEncode(strReqFrom);
             }
             catch
             {
@@ -59,8 +59,8 @@ namespace SearchForCollaborators.Status_Update
                         script += "alert('Thanks for joining.');";
                         script += "window.location.replace('/_forms/default.aspx');";
                         script += "</script>";
-                        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
                         UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Request.QueryString["status"].ToString());
+                        this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
                     }
                 }
             }
@@ -85,9 +85,9 @@ namespace SearchForCollaborators.Status_Update
                     script += "alert('Thanks for your time.');";
                     script += "window.location.replace('/_forms/default.aspx');";
                     script += "</script>";
-                    this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
-
                     UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Status);
+
+                    this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
 
                 }
             }
