@@ -25,7 +25,7 @@ namespace SearchForCollaborators.Tests
         {
             long mailLength = new FileInfo(Environment.GetEnvironmentVariable("MAIL_LOG")).Length;
             Browser browser = OpenRequestPanel(preferredName);
-            browser.Click("btnSendMail", browser.Field("txtMassage"), message);
+            browser.Click("btnSendMail", browser.Field("txtMessage"), message);
             Assert.Contains("color:Green;\">Your request has been successfully sent.", browser.Html);
             return File.ReadAllText(Environment.GetEnvironmentVariable("MAIL_LOG")).Substring((int)mailLength);
         }
@@ -137,7 +137,7 @@ namespace SearchForCollaborators.Tests
         {
             ClearRequests();
             Browser browser = OpenRequestPanel("Bob Smith");
-            browser.Click("btnSendMail", browser.Field("txtMassage"), "Hello");
+            browser.Click("btnSendMail", browser.Field("txtMessage"), "Hello");
             Assert.Contains("color:Red;\">Your request could not be submitted, Please try again.", browser.Html);
             Assert.Contains("You don't have any request status to show.", new Browser().Open(MatchingExpertiseUrl).Html);
         }

@@ -24,7 +24,7 @@
             Contact number: <asp:Label ID="lblContactNo" runat="server" /><br />
             To: <asp:Label ID="lblSendTo" runat="server" /><br />
             Message:<br />
-            <asp:TextBox ID="txtMassage" runat="server" TextMode="MultiLine" Rows="4" Columns="50" /><br />
+            <asp:TextBox ID="txtMessage" runat="server" TextMode="MultiLine" Rows="4" Columns="50" /><br />
             <asp:ImageButton ID="btnSendMail" runat="server" AlternateText="Send" OnClick="btnSendMail_Click" />
             <asp:ImageButton ID="btnCancel" runat="server" AlternateText="Cancel" OnClick="btnCancel_Click" />
         </asp:Panel>

@@ -116,7 +116,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
                 {
                     try
                     {
-                        txtMassage.Text = "";
+                        txtMessage.Text = "";
                         string strCurrentUserID = string.Empty;
                         SPServiceContext serviceContext = SPServiceContext.GetContext(currentSite);
                         UserProfileManager upm = new UserProfileManager(serviceContext);
@@ -468,7 +468,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
                 strBody = strBody.Replace("@@@@User", lblUserName.Text.Trim());
                 strBody = strBody.Replace("@@@@Email", lblEmail.Text.Trim());
                 strBody = strBody.Replace("@@@@ContactNo", lblContactNo.Text.Trim());
-                strBody = strBody.Replace("@@@@MsgBody", txtMassage.Text.Trim());
+                strBody = strBody.Replace("@@@@MsgBody", txtMessage.Text.Trim());
                 strBody = strBody.Replace("@@@@SendTo", ToUserName.Trim());
                 strBody = strBody.Replace("@@@@RequestID", id.ToString());
                 strBody = strBody.Replace("@@@@AcceptLink", strBodyJoin.ToString());

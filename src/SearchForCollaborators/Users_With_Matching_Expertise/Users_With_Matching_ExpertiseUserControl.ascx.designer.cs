@@ -20,7 +20,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
 
         protected global::System.Web.UI.WebControls.Label lblSendTo;
 
-        protected global::System.Web.UI.WebControls.TextBox txtMassage;
+        protected global::System.Web.UI.WebControls.TextBox txtMessage;
 
         protected global::System.Web.UI.WebControls.ImageButton btnSendMail;
 
