@@ -368,13 +368,13 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
                         dr["PreferredName"] = relevantResults.GetString(0);
                     }
                     
-                    var I = relevantResults.GetValue(1);
-                    if (I != DBNull.Value)
+                    var objInterests = relevantResults.GetValue(1);
+                    if (objInterests != DBNull.Value)
                     {
                         try
                         {
                             string InterestValue = "";
-                            valueStringInterest = (string[])I;
+                            valueStringInterest = (string[])objInterests;
                             for (int i = 0; i <= valueStringInterest.Length - 1; i = i + 1)
                             {
                                 InterestValue += valueStringInterest[i] + ",";
@@ -387,13 +387,13 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
 
                         }
                     }
-                    var I2 = relevantResults.GetValue(2);
-                    if (I2 != DBNull.Value)
+                    var objExpertise = relevantResults.GetValue(2);
+                    if (objExpertise != DBNull.Value)
                     {
                         try
                         {
                             string ExpertiseValue = "";
-                            valueStringExpertise = (string[])I2;
+                            valueStringExpertise = (string[])objExpertise;
                             for (int i = 0; i <= valueStringExpertise.Length - 1; i = i + 1)
                             {
                                 ExpertiseValue += valueStringExpertise[i] + ",";
@@ -406,12 +406,12 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
 
                         }
                     }
-                    var I3 = relevantResults.GetValue(3);
-                    if (I3 != null)
+                    var objUserName = relevantResults.GetValue(3);
+                    if (objUserName != null)
                     {
                         try
                         {
-                            strUserName = I3.ToString();
+                            strUserName = objUserName.ToString();
                             dr["UserName"] = strUserName;
                         }
                         catch
