@@ -24,9 +24,6 @@ namespace SearchForCollaborators
         SqlCommand command = null;
         DataSet dsID = null;
         SqlDataAdapter daID = null;
-        String toUserName = string.Empty;
-        String currentUserID = string.Empty;
-        string toUserID = string.Empty;
 
         #endregion
 
@@ -50,7 +47,7 @@ namespace SearchForCollaborators
         {
             connection = new SqlConnection(ConfigurationManager.ConnectionStrings["AspNetSqlMembershipProvider"].ConnectionString);
             command = new SqlCommand("aspnet_Users_ShowRequest", connection);
-            command.Parameters.AddWithValue("@RequestedFrom", reqFrom.ToString());
+            command.Parameters.AddWithValue("@RequestedFrom", reqFrom);
             command.CommandType = CommandType.StoredProcedure;
             dsID = new DataSet();
             daID = new SqlDataAdapter(command);
@@ -70,29 +67,27 @@ namespace SearchForCollaborators
             connection.Open();
             command.ExecuteNonQuery();
             connection.Close();
-            return  Convert.ToInt64(command.Parameters["@RequestID"].Value.ToString());
+            return  Convert.ToInt64(command.Parameters["@RequestID"].Value);
 
         }
         public string TrimCurrentUserID(string currentUserId)
         {
             try
             {
-                string strNewString = currentUserId.ToString().Substring(currentUserId.ToString().LastIndexOf('|'));
+                string strNewString = currentUserId.Substring(currentUserId.LastIndexOf('|'));
                 char[] charsToTrim = { '|' };
-                string strValue = strNewString.Trim(charsToTrim).Trim().ToString();
-                currentUserId = strValue;
-                return strValue;
+                return strNewString.Trim(charsToTrim).Trim();
             }
             catch
             {
-                return currentUserId = SPContext.Current.Web.CurrentUser.LoginName;
+                return SPContext.Current.Web.CurrentUser.LoginName;
             }
         }
         public bool SendMail(string to, string from, string subject, string strbody)
         {
             bool isSend = true;
             MailMessage objEmail = new MailMessage();
-            objEmail.From = new MailAddress(from.ToString());
+            objEmail.From = new MailAddress(from);
             objEmail.To.Add(new MailAddress(to));
             objEmail.Subject = subject;
             objEmail.Body = strbody;

@@ -18,7 +18,7 @@ namespace SearchForCollaborators.Status_Update
         {
             try
             {
-                string strReqFrom = Request.QueryString["from"].ToString();
+                string strReqFrom = Request.QueryString["from"];
                 lblFrom.Text = HttpUtility.HtmlEncode(strReqFrom);
             }
             catch
@@ -48,8 +48,7 @@ namespace SearchForCollaborators.Status_Update
         {
             try
             {
-                string Status = Request.QueryString["status"].ToString();
-                string strrequestID = Request.QueryString["requestID"].ToString();
+                string Status = Request.QueryString["status"];
                 if (Request.QueryString["status"] != null && Request.QueryString["requestID"] != null)
                 {
                     string script = "";
@@ -59,7 +58,7 @@ namespace SearchForCollaborators.Status_Update
                         script += "alert('Thanks for joining.');";
                         script += "window.location.replace('/_forms/default.aspx');";
                         script += "</script>";
-                        UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Request.QueryString["status"].ToString());
+                        UpdateResponse(int.Parse(Request.QueryString["requestID"]), Status);
                         this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
                     }
                 }
@@ -76,7 +75,6 @@ namespace SearchForCollaborators.Status_Update
             {
 
                 string Status = "Rejected";
-                string strrequestID = Request.QueryString["requestID"].ToString();
                 if (Request.QueryString["status"] != null && Request.QueryString["requestID"] != null)
                 {
                     string script = "";
@@ -85,7 +83,7 @@ namespace SearchForCollaborators.Status_Update
                     script += "alert('Thanks for your time.');";
                     script += "window.location.replace('/_forms/default.aspx');";
                     script += "</script>";
-                    UpdateResponse(int.Parse(Request.QueryString["requestID"].ToString()), Status);
+                    UpdateResponse(int.Parse(Request.QueryString["requestID"]), Status);
 
                     this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "MyScript", script);
 

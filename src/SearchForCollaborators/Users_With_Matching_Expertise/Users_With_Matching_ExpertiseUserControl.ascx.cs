@@ -107,7 +107,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
         protected void gvMatchedProfileUsers_SelectedIndexChanged(object sender, EventArgs e)
         {
             LinkButton lnkbtn = (LinkButton)sender;
-            string[] userID = Convert.ToString(lnkbtn.CommandArgument).Split(',');
+            string[] userID = lnkbtn.CommandArgument.Split(',');
             ToUserID = userID[0];
             ToUserName = userID[1];
             using (SPSite currentSite = new SPSite(SPContext.Current.Web.Url))
@@ -124,8 +124,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
                         UserProfile userProfile = upm.GetUserProfile(strCurrentUserID);
                         if (userProfile["PreferredName"].Value != null)
                         {
-                            strCurrentUserID = userProfile["PreferredName"].Value.ToString();
-                            lblUserName.Text = strCurrentUserID;
+                            lblUserName.Text = userProfile["PreferredName"].Value.ToString();
                         }
                         else
                         {
@@ -177,7 +176,6 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
             lblStatusShow.Text = null;
             lblShowMailStatus.Text = "";
             CheckBox chk = (CheckBox)sender;
-            GridViewRow gvRow = (GridViewRow)chk.NamingContainer;
             string RequestID = chk.Attributes["RequestID"];
             if (chk.Checked)
             {
@@ -233,8 +231,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
         private void ShowRequestStatus(string reqFrom)
         {
             pnlSendRequestUserDetail.Visible = false;
-            DataSet ds1 = new DataSet();
-            ds1 = objProfileSearchCommon.GetRequestStatus(reqFrom);
+            DataSet ds1 = objProfileSearchCommon.GetRequestStatus(reqFrom);
             gvShowRequestStatus.DataSource = ds1;
             gvShowRequestStatus.DataBind();
             if (ds1.Tables[0].Rows.Count == 0)
@@ -452,9 +449,9 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
             strNewUrl = strUrl.Split('/');
             if (strNewUrl.Length > 2)
             {
-                strCurUrl = "http://" + strNewUrl[2].ToString() + "/my";
+                strCurUrl = "http://" + strNewUrl[2] + "/my";
             }
-            long id = objProfileSearchCommon.InsertRequest(requestID = 0, ToUserID, CurrentUserId);
+            long id = objProfileSearchCommon.InsertRequest(0, ToUserID, CurrentUserId);
             string strBodyJoin = strCurUrl + "/_layouts/StatusUpdate/Status Update.aspx?from=" + lblUserName.Text + "&status=Accepted" + "&requestID=" + id;
 
             string strMailPath = Server.MapPath("~/_layouts/UsersWithMatchingExpertise/SendRequestEmailFormat.htm");
@@ -471,7 +468,7 @@ namespace SearchForCollaborators.Users_With_Matching_Expertise
                 strBody = strBody.Replace("@@@@MsgBody", txtMessage.Text.Trim());
                 strBody = strBody.Replace("@@@@SendTo", ToUserName.Trim());
                 strBody = strBody.Replace("@@@@RequestID", id.ToString());
-                strBody = strBody.Replace("@@@@AcceptLink", strBodyJoin.ToString());
+                strBody = strBody.Replace("@@@@AcceptLink", strBodyJoin);
             }
 
             mailBody = strBody;
